@@ -45,7 +45,7 @@ namespace ParamObj
                 {
                     if ((float)min <= (Single)ProposedValue && (float)max >= (Single)ProposedValue && BasicMathTools.IsZero((Single)stepsize) == false)
                     {
-                        float blah = BasicMathTools.Remainder((Single)ProposedValue, (Single)stepsize);
+                        float blah = BasicMathTools.Remainder((Single)ProposedValue - (float)min, (Single)stepsize);
                         if (BasicMathTools.IsZero(blah))
                             retval = true;
                     }
@@ -54,7 +54,7 @@ namespace ParamObj
                 {
                     if ((double)min <= (Double)ProposedValue && (double)max >= (Double)ProposedValue && BasicMathTools.IsZero((double)stepsize) == false)
                     {
-                        double blah = BasicMathTools.Remainder((Double)ProposedValue, (Double)stepsize);
+                        double blah = BasicMathTools.Remainder((Double)ProposedValue - (double)min, (Double)stepsize);
                         if (BasicMathTools.IsZero(blah))
                             retval = true;
                     }

@@ -1,0 +1,9 @@
+namespace NorleriaDefines
+{
+    public interface ICreateAble
+    {
+        object Clone();
+
+        object CreateNewObject();
+    }
+}
