@@ -370,22 +370,22 @@ namespace ParamObj
                             //if the params are not the same...
                             if (thisParam != null || otherParam != null)
                             {
+                                XmlElement childNode = null;
                                 if (thisParam != null && otherParam == null)
                                 {
                                     //report the fact that the param not present in other object but in this
-                                    dn = xmlDoc.CreateElement(fieldName);
-                                    dn.SetAttribute("Other", "null");
-                                    dn.InnerText = thisParam.ToString();
+                                    childNode = xmlDoc.CreateElement(fieldName);
+                                    childNode.SetAttribute("Other", "null");
+                                    childNode.InnerText = thisParam.ToString();
                                 }
                                 else if (thisParam == null && otherParam != null)
                                 {
-                                    dn = xmlDoc.CreateElement(fieldName);
-                                    dn.SetAttribute("Other", otherParam.ToString());
-                                    dn.InnerText = "null";
+                                    childNode = xmlDoc.CreateElement(fieldName);
+                                    childNode.SetAttribute("Other", otherParam.ToString());
+                                    childNode.InnerText = "null";
                                 }
                                 else
                                 {
-                                    XmlElement childNode = null;
                                     ParamObject litemObj = null;
                                     if (tyi != null)
                                     {
@@ -417,14 +417,14 @@ namespace ParamObj
                                             childNode = CompareItem(xmlDoc, fieldName, thisParam, otherParam);
                                         }
                                     }
-                                    if (childNode != null)
+                                }
+                                if (childNode != null)
+                                {
+                                    if (dn == null)
                                     {
-                                        if (dn == null)
-                                        {
-                                            dn = xmlDoc.CreateElement(Name);
-                                        }
-                                        dn.AppendChild(childNode);
+                                        dn = xmlDoc.CreateElement(Name);
                                     }
+                                    dn.AppendChild(childNode);
                                 }
                             }
                         }

@@ -149,13 +149,17 @@ namespace ParamObj.Tests
             Assert.Equal(0, a.CompareTo(b));
 
             b.Count = 2;
+            b.Items = null;
             b.Child.Gain = 20;
             XmlElement diff = a.CompareAll(doc, "Settings", b);
+            Assert.Equal(3, diff.ChildNodes.Count);
             Assert.Equal("1", diff["Count"].InnerText);
             Assert.Equal("2", diff["Count"].GetAttribute("Other"));
+            Assert.Equal("null", diff["Items"].GetAttribute("Other"));
             Assert.Equal("20", diff["Child"]["Gain"].GetAttribute("Other"));
+            Assert.Equal("null", b.CompareAll(doc, "Settings", a)["Items"].InnerText);
             Assert.Equal(1, a.CompareTo(b));
-            Assert.Null(a.CompareAll(doc, "Settings", b, new List<string> { "count", "Child.Gain" }));
+            Assert.Null(a.CompareAll(doc, "Settings", b, new List<string> { "count", "items", "Child.Gain" }));
             Assert.Equal("TypeDifference", a.CompareAll(doc, "Settings", new Mapped()).InnerText);
 
             int result = 0;
