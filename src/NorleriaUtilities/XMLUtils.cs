@@ -25,7 +25,7 @@ namespace NorleriaUtilities
             XmlElement element = xmlDoc.CreateElement(elementName);
             if (recordType)
             {
-                element.SetAttribute("Type", obj.GetType().FullName);
+                element.SetAttribute("Type", TypeName(obj.GetType()));
             }
 
             Type myType = obj.GetType();
@@ -106,8 +106,21 @@ namespace NorleriaUtilities
         }
 
         // ---------------------------------------------------------
+        // the class with its assembly, so that a load finds it before the assembly is loaded
+        private static String TypeName(Type type)
+        {
+            return type.FullName + ", " + type.Assembly.GetName().Name;
+        }
+
+        // ---------------------------------------------------------
+        // the class named with its assembly, or a bare class name found in a loaded assembly
         private static Type FindType(String typeName)
         {
+            Type named = Type.GetType(typeName);
+            if (named != null)
+            {
+                return named;
+            }
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type found = assembly.GetType(typeName);
@@ -137,7 +150,7 @@ namespace NorleriaUtilities
             Type valueType = value.GetType();
             if (valueType != declaredType)
             {
-                element.SetAttribute("Type", valueType.FullName);
+                element.SetAttribute("Type", TypeName(valueType));
             }
 
             if (valueType.IsArray)

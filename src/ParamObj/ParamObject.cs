@@ -201,7 +201,7 @@ namespace ParamObj
                     dn.InnerText = "NotComparable";
                 }
             }
-            else if (thisType != null)
+            else if (thisType != otherType)
             {
                 //types are different
                 dn = xmlDoc.CreateElement(Name);
@@ -247,7 +247,7 @@ namespace ParamObj
                     thisObj = thisE.Current;
                     otherObj = otherE.Current;
 
-                    tyia = thisObj.GetType();
+                    tyia = (thisObj != null) ? thisObj.GetType() : null;
                     myName = Name + "_" + nameIndex.ToString() + "_";
                     XmlElement childNode = null;
                     ParamObject litemObj = null;
@@ -258,7 +258,7 @@ namespace ParamObj
                             litemObj = thisObj as ParamObject;
                         }
                     }
-                    if (litemObj != null)
+                    if (litemObj != null && otherObj != null)
                     {
                         ParamObject litemObjToCompare = (ParamObject)otherObj;
                         childNode = litemObj.CompareAll(xmlDoc, myName, litemObjToCompare, ExcludeFields);
@@ -266,7 +266,7 @@ namespace ParamObj
                     }
                     else
                     {
-                        if (thisObj is IList)
+                        if (thisObj is IList && otherObj != null)
                         {
                             IList thisSubList = thisObj as IList;
                             IList otherSubList = otherObj as IList;
@@ -409,7 +409,7 @@ namespace ParamObj
                                             IList thisSubList = thisParam as IList;
                                             IList otherSubList = otherParam as IList;
                                             
-                                            childNode = CompareList(xmlDoc, fieldName, thisSubList, otherSubList, ExcludeFields);
+                                            childNode = CompareList(xmlDoc, fieldName, thisSubList, otherSubList, makeExcludeSubList(ExcludeFields, fieldName));
 
                                         }
                                         else
@@ -738,10 +738,12 @@ namespace ParamObj
             if (File.Exists(fileName))
             {
                 XmlDocument xDoc = new XmlDocument();
-                XmlTextReader xmlr = new XmlTextReader(fileName);
-                xmlr.XmlResolver = null;
-                xDoc.Load(xmlr);
-                xmlr.Close();
+                using (XmlTextReader xmlr = new XmlTextReader(fileName))
+                {
+                    xmlr.XmlResolver = null;
+                    xDoc.Load(xmlr);
+                    xmlr.Close();
+                }
 
 
                 XmlNodeList PARAMsList = xDoc.GetElementsByTagName("PARAM");
@@ -798,13 +800,15 @@ namespace ParamObj
                 paramElement = this.SaveObject(Dn);
                 objElem.AppendChild(paramElement);
 
-                StreamWriter Fn = new StreamWriter(fileName);
-                if (Fn != null)
+                using (StreamWriter Fn = new StreamWriter(fileName))
                 {
-                    Fn.Write("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>");
-                    Fn.Write(Dn.OuterXml);
-                    Fn.Flush();
-                    Fn.Close();
+                    if (Fn != null)
+                    {
+                        Fn.Write("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>");
+                        Fn.Write(Dn.OuterXml);
+                        Fn.Flush();
+                        Fn.Close();
+                    }
                 }
             }
             catch (Exception e)
@@ -1096,7 +1100,7 @@ namespace ParamObj
                         tempString = ConvertObjectToString(specifiedObjEnumerator.Current, name);
                         returnValue = returnValue + tempString + "\t";
                     }
-                    if (tempString.Length > 0)
+                    if (returnValue.Length > 0)
                     {
                         tempString = returnValue;
                         returnValue = tempString.Remove(tempString.Length - 1, 1);
@@ -1295,6 +1299,10 @@ namespace ParamObj
                 {
                     itemType = paramArrayList[0].GetType();
                 }
+                else if (ParamType.IsGenericType)
+                {
+                    itemType = ParamType.GetGenericArguments()[0];
+                }
 
                 // if index exist, this is single item.
                 if (paramListIndex >= 0)
@@ -1482,7 +1490,10 @@ namespace ParamObj
                         }
                         else
                         {
-                            returnValue = Activator.CreateInstance(f.FieldType);
+                            if (f.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                            {
+                                returnValue = Activator.CreateInstance(f.FieldType);
+                            }
                             returnValue = f.GetValue(this);
                         }
                     }
@@ -1513,7 +1524,7 @@ namespace ParamObj
                         }
                         else
                         {
-                            if (!p.PropertyType.IsArray && p.PropertyType != typeof(System.String))
+                            if (!p.PropertyType.IsArray && p.PropertyType != typeof(System.String) && p.PropertyType.GetConstructor(Type.EmptyTypes) != null)
                             {
                                 returnValue = Activator.CreateInstance(p.PropertyType);
                             }
@@ -1828,13 +1839,13 @@ namespace ParamObj
                 }
                 else if (!p.PropertyType.IsArray)
                 {
-                    if (p.PropertyType != typeof(System.String))
-                    {
-                        param = Activator.CreateInstance(p.PropertyType);
-                    }
-                    param = p.GetValue(this, null);
                     try
                     {
+                        if (p.PropertyType != typeof(System.String))
+                        {
+                            param = Activator.CreateInstance(p.PropertyType);
+                        }
+                        param = p.GetValue(this, null);
                         IConstraint oi = GetAssociatedFieldValue("m_" + p.Name, this) as IConstraint;
                         if (oi != null)
                         {
@@ -2179,7 +2190,7 @@ namespace ParamObj
                     }
                     else if ((s != null) && (t == typeof(System.UInt32)))
                     {
-                        Value = (Int32)(((UInt32)s.min + ((UInt32)s.stepsize) * (UInt32)item));
+                        Value = (UInt32)(((UInt32)s.min + ((UInt32)s.stepsize) * (UInt32)item));
                     }
                     else if ((s != null) && (t == typeof(System.Single)))
                     {
@@ -2513,7 +2524,7 @@ namespace ParamObj
                 }
                 else
                 {
-                    if (!fi.FieldType.IsInterface && fi.FieldType.BaseType != typeof(System.Array))
+                    if (!fi.FieldType.IsInterface && fi.FieldType.BaseType != typeof(System.Array) && fi.FieldType.GetConstructor(Type.EmptyTypes) != null)
                     {
                         rValue = Activator.CreateInstance(fi.FieldType);
                     }
@@ -2525,7 +2536,7 @@ namespace ParamObj
             {
                 if (!pi.PropertyType.IsArray && pi.PropertyType != typeof(System.Drawing.Image))
                 {
-                    if (!pi.PropertyType.IsArray && pi.PropertyType != typeof(System.String) && !IsParamObject(pi.PropertyType) && !pi.PropertyType.IsInterface)
+                    if (!pi.PropertyType.IsArray && pi.PropertyType != typeof(System.String) && !IsParamObject(pi.PropertyType) && !pi.PropertyType.IsInterface && pi.PropertyType.GetConstructor(Type.EmptyTypes) != null)
                     {
                         rValue = Activator.CreateInstance(pi.PropertyType);
                     }
@@ -2565,11 +2576,13 @@ namespace ParamObj
                 FieldInfo[] FieldList = GetPublicFieldList();
                 if (index >= 0 && index < FieldList.Length)
                 {
-                    StartChange(index);
-                    this.HasChanged = true;
-                    FieldList[index].SetValue(this, Value);
+                    if (StartChange(index))
+                    {
+                        this.HasChanged = true;
+                        FieldList[index].SetValue(this, Value);
+                        rValue = true;
+                    }
                     EndChange();
-                    rValue = true;
                 }
             }
             else
@@ -2588,11 +2601,13 @@ namespace ParamObj
                             Value = System.Convert.ChangeType(Value, propType);
                         }
                     }
-                    StartChange(Index);
-                    this.HasChanged = true;
-                    PropertyList[index].SetValue(this, Value, null);
+                    if (StartChange(Index))
+                    {
+                        this.HasChanged = true;
+                        PropertyList[index].SetValue(this, Value, null);
+                        rValue = true;
+                    }
                     EndChange();
-                    rValue = true;
                 }
             }
             return rValue;
@@ -2754,11 +2769,13 @@ namespace ParamObj
                     s = GetAssociatedFieldValue(FieldVarName, this) as Step;
                     if (s != null)
                     {
-                        StartChange(originalIndex);
-                        this.HasChanged = true;
-                        s.Set(s.GetDefault());
+                        if (StartChange(originalIndex))
+                        {
+                            this.HasChanged = true;
+                            s.Set(s.GetDefault());
+                            rValue = true;
+                        }
                         EndChange();
-                        rValue = true;
                     }
                 }
                 else if (specialType == typeof(Range))
@@ -2767,11 +2784,13 @@ namespace ParamObj
                     r = GetAssociatedFieldValue(FieldVarName, this) as Range;
                     if (r != null)
                     {
-                        StartChange(originalIndex);
-                        this.HasChanged = true;
-                        r.Set(r.GetDefault());
+                        if (StartChange(originalIndex))
+                        {
+                            this.HasChanged = true;
+                            r.Set(r.GetDefault());
+                            rValue = true;
+                        }
                         EndChange();
-                        rValue = true;
                     }
                 }
                 else if (specialType == typeof(Discrete))
@@ -2780,10 +2799,12 @@ namespace ParamObj
                     d = GetAssociatedFieldValue(FieldVarName, this) as Discrete;
                     if (d != null)
                     {
-                        StartChange(originalIndex);
-                        this.HasChanged = true;
-                        d.Set(d.GetDefault());
-                        rValue = true;
+                        if (StartChange(originalIndex))
+                        {
+                            this.HasChanged = true;
+                            d.Set(d.GetDefault());
+                            rValue = true;
+                        }
                         EndChange();
                     }
                 }
@@ -2793,10 +2814,12 @@ namespace ParamObj
                     a = GetAssociatedFieldValue(FieldVarName, this) as Any;
                     if (a != null)
                     {
-                        StartChange(originalIndex);
-                        this.HasChanged = true;
-                        a.Set(a.GetDefault());
-                        rValue = true;
+                        if (StartChange(originalIndex))
+                        {
+                            this.HasChanged = true;
+                            a.Set(a.GetDefault());
+                            rValue = true;
+                        }
                         EndChange();
                     }
                 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using NorleriaDefines;
 
 namespace ParamObj.Tests
@@ -73,6 +74,24 @@ namespace ParamObj.Tests
     {
         [Param]
         public Dictionary<string, string> Map = new Dictionary<string, string> { { "key", "value" } };
+    }
+
+    // pictures, whose classes have no parameterless constructor, an unsigned step and a list of objects
+    public class Device : ParamObject
+    {
+        private Step m_Port = new Step(typeof(uint), 10u, 100u, 10u, 20u);
+
+        [Param]
+        public List<Child> Children = new List<Child> { new Child(), new Child() };
+
+        [Param]
+        public Image Frame;
+
+        [Param]
+        public Bitmap Picture { get; set; }
+
+        [Param]
+        public uint Port { get { return (uint)m_Port.Get(); } set { m_Port.Set(value); } }
     }
 
     // properties checked by the generic constraints of ConstraintExternal.cs

@@ -41,6 +41,11 @@ namespace ParamObj.Tests
             Assert.Equal("4\t5", s.GetStringByName("Items"));
             Assert.True(s.SetStringByName("Names[0]", "z"));
             Assert.Equal("z\tb", s.GetStringByName("Names"));
+            s.Names[1] = "";
+            Assert.Equal("z\t", s.GetStringByName("Names"));
+            s.Items.Clear();
+            Assert.True(s.SetStringByName("Items", "6\t7"));
+            Assert.Equal(new List<int> { 6, 7 }, s.Items);
             Assert.True(s.SetStringByName("Map.key", "other"));
             Assert.Equal("other", s.GetStringByName("Map.key"));
             Assert.False(s.SetStringByName("Count", "many"));
@@ -58,6 +63,9 @@ namespace ParamObj.Tests
             s.Child.Label = "inner";
             Assert.Equal("inner", s.GetByName("Child.Label"));
             Assert.Same(s.Names, s.GetByName("Names"));
+            Device d = new Device();
+            Assert.Null(d.GetByName("Picture"));
+            Assert.Null(d.GetByName("Frame"));
             Assert.False(s.SetByName("Missing", 1));
             Assert.Null(s.GetByName("Missing"));
         }
@@ -85,6 +93,8 @@ namespace ParamObj.Tests
             Assert.False(s.GetLegalValue(gain, 21, ref value));
             Assert.Equal(3, s.GetLegalValueIndex(gain, 15));
             Assert.Equal(-1, s.GetLegalValueIndex(gain, 12));
+            Device d = new Device();
+            Assert.Equal(2, d.GetLegalValueIndex(d.GetParamIndex("Port"), 30u));
             Assert.Equal(new object[] { typeof(Step), typeof(int), "Gain", 10, 10, 0, 100, 5 }, s.GetParamInfo(gain).ToArray());
             Assert.Equal(new object[] { null, typeof(int), "Count", 1 }, s.GetParamInfo(s.GetParamIndex("Count")).ToArray());
 
@@ -110,7 +120,7 @@ namespace ParamObj.Tests
                 Assert.Throws<ArgumentOutOfRangeException>(() => s.Level = 11).Message);
             Assert.Equal("Value pink not valid - not in value list.",
                 Assert.Throws<ArgumentOutOfRangeException>(() => s.Colour = "pink").Message);
-            Assert.Equal("Value 5 is not a vaild System.Int32.  Setting value must be of same type as ParamObj.Any",
+            Assert.Equal("Value 5 is not a vaild System.Int32.  Setting value must be of same type as System.String",
                 Assert.Throws<ArgumentOutOfRangeException>(() => new Any(typeof(string), "none").Set(5)).Message);
             Assert.Equal(10, s.Gain);
         }
@@ -138,6 +148,7 @@ namespace ParamObj.Tests
             Assert.False(c.IsParamValueValid("Shape", "oval"));
             c.Speed = 5;
             Assert.False(c.IsValid());
+            Assert.True(new Device().IsValid());
         }
 
         [Fact]
@@ -161,6 +172,13 @@ namespace ParamObj.Tests
             Assert.Equal(1, a.CompareTo(b));
             Assert.Null(a.CompareAll(doc, "Settings", b, new List<string> { "count", "items", "Child.Gain" }));
             Assert.Equal("TypeDifference", a.CompareAll(doc, "Settings", new Mapped()).InnerText);
+
+            Device x = new Device(), y = new Device();
+            x.Children[0].Gain = 20;
+            Assert.Null(x.CompareAll(doc, "Device", y, new List<string> { "Children.Gain" }));
+            x.Children[1] = null;
+            Assert.Equal("TypeDifference", y.CompareAll(doc, "Device", x)["Children"]["Children_1_"].InnerText);
+            Assert.Equal("ParamObj.Tests.Child", x.CompareAll(doc, "Device", y)["Children"]["Children_1_"].GetAttribute("Other"));
 
             int result = 0;
             Assert.True(a.CompareParamValue(a.GetParamIndex("Count"), 3, ref result));
@@ -197,8 +215,15 @@ namespace ParamObj.Tests
             Assert.Empty(events);
 
             s.DisableChangeNotification = false;
+            s.Gain = 50;
+            s.ClearDirtyBit();
             s.BeforeParamObjChange += (sender, e) => e.AllowChange = false;
             Assert.False(s.StartChange("Count"));
+            s.EndChange();
+            Assert.False(s.SetParamValue(s.GetParamIndex("Count"), 7));
+            Assert.False(s.SetParamValue(s.GetParamIndex("Level"), 1));
+            Assert.False(s.SetItemDefault(s.GetParamIndex("Gain")));
+            Assert.Equal(new object[] { 6, 5, 50, false }, new object[] { s.Count, s.Level, s.Gain, s.HasChanged });
         }
 
         [Fact]

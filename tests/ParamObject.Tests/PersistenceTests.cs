@@ -93,6 +93,9 @@ namespace ParamObj.Tests
             a.Dict["first"] = child;
             a.Dict["second"] = settings;
             a.SaveObject(m_File);
+            XmlDocument file = new XmlDocument();
+            file.Load(m_File);
+            Assert.Equal("ParamObj.Tests.Child, ParamObject.Tests", file.SelectSingleNode("//Item[@Key='first']/@Type").Value);
 
             DictWithStringKey b = new DictWithStringKey();
             b.LoadObject(m_File);
@@ -125,6 +128,17 @@ namespace ParamObj.Tests
 
             TargetInvocationException ex = Assert.Throws<TargetInvocationException>(() => new Settings().LoadObject(m_File));
             Assert.IsType<ArgumentOutOfRangeException>(ex.InnerException);
+        }
+
+        [Fact]
+        public void FailedLoadOrSaveLeavesNoFileOpen()
+        {
+            File.WriteAllText(m_File, "<DOCUMENT><PARAM>");
+            Assert.Throws<XmlException>(() => new Settings().LoadObject(m_File));
+            File.Open(m_File, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+
+            Assert.Throws<Exception>(() => new Settings().SaveObject("/dev/full"));
+            Assert.DoesNotContain(new DirectoryInfo("/proc/self/fd").GetFiles(), f => f.LinkTarget == "/dev/full");
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace ParamObj
             else
             {
                 string wrongtype = Properties.Resources.ERR_SETVALUE_WRONGTYPE;
-                string message = string.Format(wrongtype, value, value.GetType(), GetType());
+                string message = string.Format(wrongtype, value, value.GetType(), type);
                 throw new ArgumentOutOfRangeException("", message);
             }
 

@@ -185,6 +185,10 @@ namespace ParamObj
                             double rem = Math.IEEERemainder(minVal, stepSize);
                             retval = BasicMathTools.IsZero(rem);
                         }
+                        else
+                        {
+                            retval = false;
+                        }
                     }
                 }
             }

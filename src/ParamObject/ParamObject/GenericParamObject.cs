@@ -67,6 +67,8 @@ namespace ParamObj
             GenericParamObject p = new GenericParamObject(m_OriginalClass);
             p.XML = m_XML;
             p.m_Summary = m_Summary;
+            p.m_Name = m_Name;
+            p.m_Active = m_Active;
             return p;
         }
 
