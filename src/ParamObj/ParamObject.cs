@@ -1026,7 +1026,6 @@ namespace ParamObj
                 int index = 0;
                 while (enumerator.MoveNext())
                 {
-                    object tempObj = enumerator.Current;
                     if (index == listIndex)
                         return enumerator.Current;
                     index++;
@@ -1149,7 +1148,6 @@ namespace ParamObj
             FieldInfo[] FieldList;
             PropertyInfo[] PropertyList;
 
-            Type ty = this.GetType();
             String returnValue = "";
 
             bool sFlag = false;	//assume param not found
@@ -1441,7 +1439,6 @@ namespace ParamObj
         public Object GetByName(String name)
         {
 
-            Type ty = this.GetType();
             FieldInfo[] FieldList = GetPublicFieldList();
             PropertyInfo[] PropertyList;
             Object returnValue = null;
@@ -1760,7 +1757,6 @@ namespace ParamObj
                 tName = tName.Substring(0, tindex);
             }
 
-            Type ty = this.GetType();
             FieldList = GetPublicFieldList();
             foreach (FieldInfo f in FieldList)
             {
@@ -1823,7 +1819,6 @@ namespace ParamObj
 
             object param;
 
-            Type ty = this.GetType();
             PropertyList = GetPublicPropertyList();
             foreach (PropertyInfo p in PropertyList)
             {
@@ -1953,7 +1948,6 @@ namespace ParamObj
             {
                 index -= FieldCount;
 
-                Type myType = GetType();
                 PropertyList = GetPublicPropertyList();
                 if (index >= 0 && index < PropertyList.Length)
                 {
@@ -2023,7 +2017,6 @@ namespace ParamObj
             if (specialType != null)
             {
                 t = GetParamType(index);
-                Type myType = GetType();
 
                 index -= FieldCount;
                 {
@@ -2155,7 +2148,6 @@ namespace ParamObj
             if (specialType != null)
             {
                 t = GetParamType(param);
-                Type myType = GetType();
 
                 if (item >= GetNumLegalValues(param))
                 {
@@ -2190,7 +2182,7 @@ namespace ParamObj
                     }
                     else if ((s != null) && (t == typeof(System.UInt32)))
                     {
-                        Value = (UInt32)(((UInt32)s.min + ((UInt32)s.stepsize) * (UInt32)item));
+                        Value = ((UInt32)s.min + ((UInt32)s.stepsize) * (UInt32)item);
                     }
                     else if ((s != null) && (t == typeof(System.Single)))
                     {
@@ -2351,8 +2343,6 @@ namespace ParamObj
 
             if (specialType != null)
             {	 //special type
-                Type myType = GetType();
-
 
                 index -= FieldCount;
                 {
@@ -2750,7 +2740,6 @@ namespace ParamObj
             if (specialType != null)
             {
                 //do real parameters but not those that are writeonly or readonly, etc
-                Type myType = this.GetType();
 
                 index -= FieldCount;
 
@@ -2914,8 +2903,6 @@ namespace ParamObj
 
             Type t = this.GetType();		//Get actual object's type
             NewParamObj = Activator.CreateInstance(t);	//this is the OBJECT to be returned
-
-            ParamObject NewPO = NewParamObj as ParamObject; //Recast object to parameter type - to allow copy
 
             return NewParamObj;
         }
@@ -3190,7 +3177,6 @@ namespace ParamObj
             {
                 index -= FieldCount;
 
-                Type myType = GetType();
                 PropertyList = GetReportablePropertyList();
                 if (index >= 0 && index < PropertyList.Length)
                 {
