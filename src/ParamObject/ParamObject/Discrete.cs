@@ -15,8 +15,8 @@ namespace ParamObj
 		public bool Validate(object ProposedValue)
 		{
 			bool retval = false; 
-			Type stuff = valuelist[0].GetType();
-			if (stuff == ProposedValue.GetType())
+			Type valueType = valuelist[0].GetType();
+			if (valueType == ProposedValue.GetType())
 			{
 				foreach (object discreteValues in valuelist)
 				{

@@ -45,8 +45,8 @@ namespace ParamObj
                 {
                     if ((float)min <= (Single)ProposedValue && (float)max >= (Single)ProposedValue && BasicMathTools.IsZero((Single)stepsize) == false)
                     {
-                        float blah = BasicMathTools.Remainder((Single)ProposedValue - (float)min, (Single)stepsize);
-                        if (BasicMathTools.IsZero(blah))
+                        float remainder = BasicMathTools.Remainder((Single)ProposedValue - (float)min, (Single)stepsize);
+                        if (BasicMathTools.IsZero(remainder))
                             retval = true;
                     }
                 }
@@ -54,8 +54,8 @@ namespace ParamObj
                 {
                     if ((double)min <= (Double)ProposedValue && (double)max >= (Double)ProposedValue && BasicMathTools.IsZero((double)stepsize) == false)
                     {
-                        double blah = BasicMathTools.Remainder((Double)ProposedValue - (double)min, (Double)stepsize);
-                        if (BasicMathTools.IsZero(blah))
+                        double remainder = BasicMathTools.Remainder((Double)ProposedValue - (double)min, (Double)stepsize);
+                        if (BasicMathTools.IsZero(remainder))
                             retval = true;
                     }
                 }
